@@ -94,9 +94,11 @@ namespace POSBackOfficeReportFromFront
                     lstReport.Add(new FrontReportForBackOffice_Data { LeftText = part, IsUnderLine = true });
                     foreach (DataRow row in rows)
                     {
-                        lstReport.Add(NewAmountLine(row["ProductName"].ToString(), Convert.ToInt32(row["Quantity"]), Convert.ToDecimal(row["Price"]), false));
-                        quantity += Convert.ToInt32(row["Quantity"]);
-                        price += Convert.ToDecimal(row["Price"]);
+                        int productQuantity = Convert.ToInt32(row["Quantity"]);
+                        decimal productPrice = Convert.ToDecimal(row["Price"]);
+                        lstReport.Add(NewAmountLine(row["ProductName"].ToString(), productQuantity, productPrice, false));
+                        quantity += productQuantity;
+                        price += productPrice;
                     }
                     lstReport.Add(NewAmountLine(total + " " + part, quantity, price, true));
 
