@@ -163,7 +163,7 @@ public class Reports_ConsolidateReport : System.Web.UI.Page
         string errorMessage = "";
 
         #region [ Get date ]
-        string[] start = null;
+        string[] dateParts = null;
         DateTime startdate = new DateTime();
         DateTime enddate = new DateTime();
         bool genResult = true;
@@ -176,11 +176,11 @@ public class Reports_ConsolidateReport : System.Web.UI.Page
 
         try
         {
-            start = startDate_val.Split('-');
-            startdate = new DateTime(Convert.ToInt32(start[0]), Convert.ToInt32(start[1]), Convert.ToInt32(start[2])); // from datepicker 2013-07-29
+            dateParts = startDate_val.Split('-');
+            startdate = new DateTime(Convert.ToInt32(dateParts[0]), Convert.ToInt32(dateParts[1]), Convert.ToInt32(dateParts[2])); // from datepicker 2013-07-29
 
-            start = endDate_val.Split('-');
-            enddate = new DateTime(Convert.ToInt32(start[0]), Convert.ToInt32(start[1]), Convert.ToInt32(start[2])); // from datepicker 2013-07-29
+            dateParts = endDate_val.Split('-');
+            enddate = new DateTime(Convert.ToInt32(dateParts[0]), Convert.ToInt32(dateParts[1]), Convert.ToInt32(dateParts[2])); // from datepicker 2013-07-29
         }
         catch (Exception ex)
         {
