@@ -398,7 +398,7 @@ public class Reports_ConsolidateReport : System.Web.UI.Page
         Response.Write("<![endif]--> ");
         Response.Write("</head>");
         Response.Write("<body>");
-        Response.Write(this.resultHTML.InnerHtml.ToString());
+        Response.Write(this.resultHTML.InnerHtml);
         Response.Write("</body>");
         Response.Write("</html>");
         Response.End();
